@@ -739,14 +739,13 @@ public class Tutorial : MonoBehaviour {
 
 		var text = _statesTexts [textIndex];
 
-		// Cancels every text animation, including the one just started for the other text. Callers
-		// therefore hide first and show second, and only the later call's animations survive.
-		_animator.CancelAllAnimations ();
+		// Cancels only this text's animations, so hiding one text and showing the next run together.
+		_animator.CancelAllAnimationsByTag (textIndex.ToString ());
 		if (show) {
 			var showingAnimation = new FloatAnimation (text.rectTransform.position.y, targetY, 1000, 
 			                                       (float v) => {
 				text.rectTransform.position = new Vector3 (text.rectTransform.position.x, v, text.rectTransform.position.z);
-			}, finishedCallback, delay);
+			}, finishedCallback, delay: delay, tag: textIndex.ToString ());
 			_animator.Animate (showingAnimation);
 		}
 		
@@ -760,7 +759,7 @@ public class Tutorial : MonoBehaviour {
 				texts.Add(((int)(v * _maxAlphas[textIndex][i])).ToString("X").PadLeft(2, '0'));
 			}
 			text.text = string.Format(_texts[textIndex], texts.ToArray());
-		}, null, delay);
+		}, null, delay: delay, tag: textIndex.ToString ());
 		
 		_animator.Animate (hideAnimation);
 	}
