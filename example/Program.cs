@@ -54,8 +54,7 @@ public static class Program
                 Input.PressKey(Enum.Parse<KeyCode>(words[1], true));
                 break;
             case "thumb":
-                float side = Side(words[1]);
-                Input.PutFinger(side < 0 ? 0 : 1, Camera.main.WorldToScreenPoint(new Vector3(8.5f * side, float.Parse(words[2], CultureInfo.InvariantCulture), 0)));
+                PutThumb(Side(words[1]), float.Parse(words[2], CultureInfo.InvariantCulture));
                 break;
             case "lift":
                 Input.LiftFinger(Side(words[1]) < 0 ? 0 : 1);
@@ -78,6 +77,12 @@ public static class Program
     static float Side(string word)
     {
         return word == "left" ? -1 : word == "right" ? 1 : throw new ArgumentException();
+    }
+
+    // A finger down, or moved, on that side's half of the screen at world height y.
+    public static void PutThumb(float side, float y)
+    {
+        Input.PutFinger(side < 0 ? 0 : 1, Camera.main.WorldToScreenPoint(new Vector3(8.5f * side, y, 0)));
     }
 
     static void Frame()

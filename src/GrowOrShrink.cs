@@ -8,7 +8,6 @@ public class GrowOrShrink : MonoBehaviour
     public float StartSize;
 
     LerpFloatController _lerp = new LerpFloatController();
-    bool _resizing;
     bool _shrinkPending;
     float _shrinkTime;
     float _shrinkFrom;
@@ -17,7 +16,7 @@ public class GrowOrShrink : MonoBehaviour
     void Start()
     {
         // A shrink that began before Start wins over the growth.
-        if (_resizing)
+        if (_lerp.IsLerping)
         {
             return;
         }
@@ -27,7 +26,6 @@ public class GrowOrShrink : MonoBehaviour
             StartSize = transform.localScale.x;
         }
         _lerp.StartLerp(GROW_DURATION, 0, StartSize);
-        _resizing = true;
         SetSize(0);
     }
 
@@ -38,15 +36,9 @@ public class GrowOrShrink : MonoBehaviour
             BeginShrink();
         }
 
-        if (!_resizing)
+        if (_lerp.IsLerping)
         {
-            return;
-        }
-
-        SetSize(_lerp.DoLerp());
-        if (!_lerp.IsLerping)
-        {
-            _resizing = false;
+            SetSize(_lerp.DoLerp());
         }
     }
 
@@ -70,7 +62,6 @@ public class GrowOrShrink : MonoBehaviour
         _shrinkPending = false;
         float from = _shrinkFrom != 0 ? _shrinkFrom : transform.localScale.x;
         _lerp.StartLerp(_shrinkDuration, from, 0);
-        _resizing = true;
     }
 
     void SetSize(float size)

@@ -86,10 +86,9 @@ public abstract class GameTest
         Wait(0.02f);
     }
 
-    // A finger on that side's half of the screen, at world height y.
     protected void Thumb(float side, float y)
     {
-        Input.PutFinger(side < 0 ? 0 : 1, Camera.main.WorldToScreenPoint(new Vector3(8.5f * side, y, 0)));
+        Program.PutThumb(side, y);
         Wait(0.02f);
     }
 
@@ -144,8 +143,8 @@ public abstract class GameTest
         for (int i = 0; i < seconds * 60 && !Pad("LeftPad").IsCannon && !Pad("RightPad").IsCannon; i++)
         {
             float y = TheBall.transform.position.y;
-            Input.PutFinger(0, Camera.main.WorldToScreenPoint(new Vector3(-8.5f, y, 0)));
-            Input.PutFinger(1, Camera.main.WorldToScreenPoint(new Vector3(8.5f, y, 0)));
+            Program.PutThumb(-1, y);
+            Program.PutThumb(1, y);
             Wait(1 / 60f);
         }
         return Pad("LeftPad").IsCannon ? Pad("LeftPad") : Pad("RightPad").IsCannon ? Pad("RightPad") : null;

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: the small 2D physics (moving bodies, trigger and collision
 // messages; nothing bounces unless a script makes it).
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
