@@ -56,8 +56,6 @@ public class CircleBlock : MonoBehaviour
 
     void Remove()
     {
-        // Hidden first: Destroy is deferred, and CheckBlocksCleared counts the active blocks now.
-        gameObject.SetActive(false);
         GameController.GetController().DestroyObject(gameObject);
     }
 }

@@ -587,11 +587,11 @@ public class GameController : MonoBehaviour
 
             Destroy(obj);
         }
-        // Removes destroyed objects except powerups, and clears null entries too. Gems that are
-        // still alive are also removed from the list, though they are not destroyed.
-        _objects.RemoveAll(A => (A != null && !IsPowerup(A)));
+        // Removes the destroyed blocks; powerups and gems that are still alive stay in the list.
+        _objects.RemoveAll(A => (A != null && !IsPowerup(A) && !IsGem(A)));
 
-        if (ShouldSpawnGem)
+        // A gem still on the board is kept, so only a taken one is replaced.
+        if (ShouldSpawnGem && FindObjectOfType<Gem>() == null)
         {
             SpawnGem();
         }
@@ -884,6 +884,10 @@ public class GameController : MonoBehaviour
         ResetBall(first: false);
         GameController.IsGameActive = false;
 
+        // Points still pooled count in the final score.
+        GameController.Score += _sumPoints;
+        _sumPoints = 0;
+
         // Final score adds 50 per level reached, counted from 1. It is saved only when it beats
         // the stored value.
         int finalScore = GameController.Score + (GameController.LevelFake * GameController.LEVEL_MULTIPLIER);
@@ -928,6 +932,8 @@ public class GameController : MonoBehaviour
     public void DestroyObject(GameObject gameObject)
     {
         _objects.Remove(gameObject);
+        // Hidden first: Destroy is deferred, and CheckBlocksCleared counts the active blocks now.
+        gameObject.SetActive(false);
         Destroy(gameObject);
 
         CheckBlocksCleared();

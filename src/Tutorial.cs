@@ -307,7 +307,7 @@ public class Tutorial : MonoBehaviour {
 				if(_multiUseTimers[0] > 5.0f) {
 					_ballObject.SetActive(true);
 					_ballObject.transform.position = Vector3.zero;
-					var ballAngle = Random.Range(Mathf.PI/4.0f, -Mathf.PI/4.0f * Mathf.PI);
+					var ballAngle = Random.Range(Mathf.PI/4.0f, -Mathf.PI/4.0f);
 					_ballObject.GetComponent<Ball>().Launch(new Vector2(Mathf.Cos(ballAngle), Mathf.Sin(ballAngle)));
 				}
 			}

@@ -171,6 +171,7 @@ public class JobTests : GameTest
         Assert.Null(TheBall.transform.parent);
         Wait(0.4f);
         Assert.NotEqual(before, All<CircleBlock>().Select(b => (Vector2)b.transform.position).ToArray());
+        Assert.Single(All<Gem>());
 
         for (int i = 0; i < 3; i++)
         {
