@@ -8,7 +8,7 @@ public class GameController : MonoBehaviour
     const string HIGHSCORE_VAR = "HighScoreV2";
     public const int MAX_PIQUES_PER_GAME = 50;
     const int LEVEL_MULTIPLIER = 50;
-    const int MAX_BLOCKS_COLLUMNS = 8;
+    const int MAX_BLOCKS_COLUMNS = 8;
     const float BLOCKS_DIST = 0.5f;
     const float BLOCKS_DIST_2 = 1.0f;
     const float BASE_SUPER_BALL_MAX_TIMER = 15;
@@ -270,7 +270,7 @@ public class GameController : MonoBehaviour
     {
         _floatAnimator.Update();
 
-        // Keyboard keys controle
+        // Keyboard keys control
         if (Input.GetKeyUp(KeyCode.Return))
         {
             Color color = ColorUtils.GetRandomColor();
@@ -642,13 +642,13 @@ public class GameController : MonoBehaviour
     void SpawnBlock(Color color)
     {
         // The int Range excludes the max, so the indices are 0..7 and 0..MAX_BLOCKS_ROWS-1.
-        int xRandPosition = UnityEngine.Random.Range(0, MAX_BLOCKS_COLLUMNS);
+        int xRandPosition = UnityEngine.Random.Range(0, MAX_BLOCKS_COLUMNS);
         int yRandPosition = UnityEngine.Random.Range(0, MAX_BLOCKS_ROWS);
 
         // Columns sit 1.0 apart and odd rows shift by 0.5 to form a staggered grid. The grid is
         // centred: with 8 columns the offset is (7*1.0+0.5)/2 = 3.75, so x runs from -3.75 to
         // 3.75.
-        float a = ((xRandPosition * BLOCKS_DIST_2) + ((yRandPosition % 2) * BLOCKS_DIST)) - (((MAX_BLOCKS_COLLUMNS - 1) * BLOCKS_DIST_2) + BLOCKS_DIST) / 2;
+        float a = ((xRandPosition * BLOCKS_DIST_2) + ((yRandPosition % 2) * BLOCKS_DIST)) - (((MAX_BLOCKS_COLUMNS - 1) * BLOCKS_DIST_2) + BLOCKS_DIST) / 2;
         Vector2 v = new Vector2(
             a,
             (yRandPosition * BLOCKS_DIST) - ((MAX_BLOCKS_ROWS - 1) * BLOCKS_DIST) / 2
@@ -746,17 +746,17 @@ public class GameController : MonoBehaviour
 
     Vector2 GetGemRandomPosition()
     {
-        int MAX_X_COLUMM = 10;
+        int MAX_GEM_COLUMNS = 10;
         // Gem rows are 1.0 apart, so half as many rows plus two cover the block area; with 16 rows
         // this gives 10.
-        int MAX_Y_COLUMM = Mathf.CeilToInt(MAX_BLOCKS_ROWS * 0.5f) + 2;
+        int MAX_GEM_ROWS = Mathf.CeilToInt(MAX_BLOCKS_ROWS * 0.5f) + 2;
 
-        int xRandPosition = UnityEngine.Random.Range(0, MAX_X_COLUMM);
-        int yRandPosition = UnityEngine.Random.Range(0, MAX_Y_COLUMM);
+        int xRandPosition = UnityEngine.Random.Range(0, MAX_GEM_COLUMNS);
+        int yRandPosition = UnityEngine.Random.Range(0, MAX_GEM_ROWS);
 
         // Ten gem columns 1.0 apart are centred with an extra 0.5 shift: (9+0.5)/2 = 4.75, so x
         // runs from -4.75 to 4.25.
-        float x = (xRandPosition * BLOCKS_DIST_2) - (((MAX_X_COLUMM - 1) * BLOCKS_DIST_2) + BLOCKS_DIST) / 2;
+        float x = (xRandPosition * BLOCKS_DIST_2) - (((MAX_GEM_COLUMNS - 1) * BLOCKS_DIST_2) + BLOCKS_DIST) / 2;
         float y = (yRandPosition * BLOCKS_DIST_2) - ((this.MAX_BLOCKS_ROWS + 3) * BLOCKS_DIST) / 2;
 
         return new Vector2(x, y);
@@ -1111,7 +1111,7 @@ public class GameController : MonoBehaviour
         _updatingMuteButton = false;
     }
 
-    internal void InscreaseLevel()
+    internal void IncreaseLevel()
     {
         Level++;
         UpdateSuperBallMaxTimer();

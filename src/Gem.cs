@@ -66,7 +66,7 @@ public class Gem : MonoBehaviour
             _gameController.SetGemTaken(true);
             // Any gem taken raises the level and the superball duration, and cancels a pending
             // superball.
-            _gameController.InscreaseLevel();
+            _gameController.IncreaseLevel();
         }
     }
 

@@ -477,7 +477,7 @@ public class Tutorial : MonoBehaviour {
 	}
 
 	#region FUNCTIONS
-	void GoToPreviowsState() {
+	void GoToPreviousState() {
 
 		TutorialState prevState = TutorialState.MovementPressing;
 		
@@ -672,7 +672,7 @@ public class Tutorial : MonoBehaviour {
 			}, null, FloatAnimation.EaseInOutQuad, 1000));
 
 			FloatAnimation piquesScaleAnimation = null;
-			var pquesScaleUnscaleAnimation = new FloatAnimation(1.05f, 1.0f, 600, 
+			var piquesScaleUnscaleAnimation = new FloatAnimation(1.05f, 1.0f, 600, 
 			(float v) => {
 				_piquesImage.rectTransform.localScale = new Vector3 (v, v, 1.0f);
 				_piquesProgressImage.rectTransform.localScale = new Vector3 (v, v, 1.0f);
@@ -691,8 +691,8 @@ public class Tutorial : MonoBehaviour {
 			}, 
 			() => {
 				//start scaling down
-				pquesScaleUnscaleAnimation.Reset();
-				_multiUseAnimator.Animate(pquesScaleUnscaleAnimation);
+				piquesScaleUnscaleAnimation.Reset();
+				_multiUseAnimator.Animate(piquesScaleUnscaleAnimation);
 			}, 
 			FloatAnimation.EaseInOutQuad, 0);
 			_multiUseAnimator.Animate (piquesScaleAnimation);
