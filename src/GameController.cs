@@ -482,8 +482,8 @@ public class GameController : MonoBehaviour
 
     public void ShowMessage(string message, Color color, Vector2 position)
     {
-        NewPointsHUD nick = this.CreateMessage(position);
-        nick.Show(message, color);
+        NewPointsHUD notifier = this.CreateMessage(position);
+        notifier.Show(message, color);
     }
 
     bool _firstPointRegistered;
@@ -588,7 +588,7 @@ public class GameController : MonoBehaviour
             Destroy(obj);
         }
         // Removes the destroyed blocks; powerups and gems that are still alive stay in the list.
-        _objects.RemoveAll(A => (A != null && !IsPowerup(A) && !IsGem(A)));
+        _objects.RemoveAll(obj => (obj != null && !IsPowerup(obj) && !IsGem(obj)));
 
         // A gem still on the board is kept, so only a taken one is replaced.
         if (ShouldSpawnGem && FindObjectOfType<Gem>() == null)
@@ -648,9 +648,9 @@ public class GameController : MonoBehaviour
         // Columns sit 1.0 apart and odd rows shift by 0.5 to form a staggered grid. The grid is
         // centred: with 8 columns the offset is (7*1.0+0.5)/2 = 3.75, so x runs from -3.75 to
         // 3.75.
-        float a = ((xRandPosition * BLOCKS_DIST_2) + ((yRandPosition % 2) * BLOCKS_DIST)) - (((MAX_BLOCKS_COLUMNS - 1) * BLOCKS_DIST_2) + BLOCKS_DIST) / 2;
+        float x = ((xRandPosition * BLOCKS_DIST_2) + ((yRandPosition % 2) * BLOCKS_DIST)) - (((MAX_BLOCKS_COLUMNS - 1) * BLOCKS_DIST_2) + BLOCKS_DIST) / 2;
         Vector2 v = new Vector2(
-            a,
+            x,
             (yRandPosition * BLOCKS_DIST) - ((MAX_BLOCKS_ROWS - 1) * BLOCKS_DIST) / 2
         );
 
@@ -858,7 +858,7 @@ public class GameController : MonoBehaviour
 
         GameController.Score = 0;
         ResetBonusMultiplier();
-        ResetBrokenBlocks();
+        ResetPiques();
         ResetMultiplier();
         GameController.Level = 0;
 
@@ -968,7 +968,7 @@ public class GameController : MonoBehaviour
         }
     }
 
-    public void ResetBrokenBlocks()
+    public void ResetPiques()
     {
         GameController.Piques = 0;
     }

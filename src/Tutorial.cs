@@ -711,7 +711,7 @@ public class Tutorial : MonoBehaviour {
 		// Stops the fade and scale from an earlier reward so two rewards do not fight over the
 		// text.
 		_rewardAnimator.CancelAllAnimations ();
-		var rewardHideAnimation = new FloatAnimation (0.0f, 1.0f, 500, 
+		var rewardShowAnimation = new FloatAnimation (0.0f, 1.0f, 500, 
 		                                               (float v) => {
 			_rewardText.color = new Color (_rewardText.color.r, _rewardText.color.g, _rewardText.color.b, v);
 		}, () => {
@@ -731,7 +731,7 @@ public class Tutorial : MonoBehaviour {
 		}, () => {
 		}, FloatAnimation.EaseOutElastic, 400);
 		
-		_rewardAnimator.Animate (rewardHideAnimation);
+		_rewardAnimator.Animate (rewardShowAnimation);
 		_rewardAnimator.Animate (scaleRewardAnimation);
 	}
 
@@ -751,7 +751,7 @@ public class Tutorial : MonoBehaviour {
 		
 		// Fades alpha 0 to 1 when showing, 1 to 0 when hiding. Colour tags are rewritten every
 		// frame so they fade too; a 153 maximum gives "99" at full.
-		var hideAnimation = new FloatAnimation (show ? 0 : 1, show ? 1: 0, 1000, 
+		var fadeAnimation = new FloatAnimation (show ? 0 : 1, show ? 1: 0, 1000, 
 		                                       (float v) => {
 			text.color = new Color (text.color.r, text.color.g, text.color.b, v);
 			var texts = new List<string>();
@@ -761,7 +761,7 @@ public class Tutorial : MonoBehaviour {
 			text.text = string.Format(_texts[textIndex], texts.ToArray());
 		}, null, delay: delay, tag: textIndex.ToString ());
 		
-		_animator.Animate (hideAnimation);
+		_animator.Animate (fadeAnimation);
 	}
 
 	/// <summary>
@@ -827,20 +827,20 @@ public class Tutorial : MonoBehaviour {
 	public void GoToTutorialFromEndTutorial() {
 		Text endScreenInstructions = GameObject.Find ("Canvas").transform.FindChild("EndScreenInstructions").GetComponent<Text> ();
 		endScreenInstructions.text = string.Format(_endText, "00");
-		var showEndInstructions = new FloatAnimation(1.0f, 0.0f, 600,
+		var hideEndInstructions = new FloatAnimation(1.0f, 0.0f, 600,
 		(float v) => {
 			endScreenInstructions.color = new Color (endScreenInstructions.color.r, endScreenInstructions.color.g, endScreenInstructions.color.b, v);
 			endScreenInstructions.text = string.Format(_endText, ((int)(v * 255)).ToString("X").PadLeft(2, '0'));
 		}, null, FloatAnimation.EaseInOutQuad, 0);
 
-		var audi = this.GetComponent<AudioSource> ();
-		var musicVolumeReduceAnimation = new FloatAnimation (audi.volume, 0, 800, 
+		var audioSource = this.GetComponent<AudioSource> ();
+		var musicVolumeReduceAnimation = new FloatAnimation (audioSource.volume, 0, 800, 
 		                                                     (float v) => {
-			audi.volume = v;
+			audioSource.volume = v;
 		}, null, 0);
 		
 		_multiUseAnimator.Animate (musicVolumeReduceAnimation);
-		_multiUseAnimator.Animate(showEndInstructions);
+		_multiUseAnimator.Animate(hideEndInstructions);
 
 		// The music fade runs for 800 ms and the text fade for 600 ms; both run while the panel
 		// closes.
@@ -852,18 +852,18 @@ public class Tutorial : MonoBehaviour {
 	public void GoToGameFromEndTutorial() {
 		Text endScreenInstructions = GameObject.Find ("Canvas").transform.FindChild("EndScreenInstructions").GetComponent<Text> ();
 		endScreenInstructions.text = string.Format(_endText, "00");
-		var showEndInstructions = new FloatAnimation(1.0f, 0.0f, 600,
+		var hideEndInstructions = new FloatAnimation(1.0f, 0.0f, 600,
 		                                             (float v) => {
 			endScreenInstructions.color = new Color (endScreenInstructions.color.r, endScreenInstructions.color.g, endScreenInstructions.color.b, v);
 			endScreenInstructions.text = string.Format(_endText, ((int)(v * 255)).ToString("X").PadLeft(2, '0'));
 		}, null, FloatAnimation.EaseInOutQuad, 0);
 
-		_multiUseAnimator.Animate(showEndInstructions);
+		_multiUseAnimator.Animate(hideEndInstructions);
 
-		var audi = this.GetComponent<AudioSource> ();
-		var musicVolumeReduceAnimation = new FloatAnimation (audi.volume, 0, 800, 
+		var audioSource = this.GetComponent<AudioSource> ();
+		var musicVolumeReduceAnimation = new FloatAnimation (audioSource.volume, 0, 800, 
 		                                                   (float v) => {
-			audi.volume = v;
+			audioSource.volume = v;
 		}, null, 0);
 
 		_multiUseAnimator.Animate (musicVolumeReduceAnimation);
@@ -875,18 +875,18 @@ public class Tutorial : MonoBehaviour {
 	public void GoToMenuFromEndTutorial() {
 		Text endScreenInstructions = GameObject.Find ("Canvas").transform.FindChild("EndScreenInstructions").GetComponent<Text> ();
 		endScreenInstructions.text = string.Format(_endText, "00");
-		var showEndInstructions = new FloatAnimation(1.0f, 0.0f, 600,
+		var hideEndInstructions = new FloatAnimation(1.0f, 0.0f, 600,
 		                                             (float v) => {
 			endScreenInstructions.color = new Color (endScreenInstructions.color.r, endScreenInstructions.color.g, endScreenInstructions.color.b, v);
 			endScreenInstructions.text = string.Format(_endText, ((int)(v * 255)).ToString("X").PadLeft(2, '0'));
 		}, null, FloatAnimation.EaseInOutQuad, 0);
 
-		_multiUseAnimator.Animate(showEndInstructions);
+		_multiUseAnimator.Animate(hideEndInstructions);
 
-		var audi = this.GetComponent<AudioSource> ();
-		var musicVolumeReduceAnimation = new FloatAnimation (audi.volume, 0, 800, 
+		var audioSource = this.GetComponent<AudioSource> ();
+		var musicVolumeReduceAnimation = new FloatAnimation (audioSource.volume, 0, 800, 
 		                                                     (float v) => {
-			audi.volume = v;
+			audioSource.volume = v;
 		}, null, 0);
 		
 		_multiUseAnimator.Animate (musicVolumeReduceAnimation);
