@@ -186,7 +186,7 @@ public class GameController : MonoBehaviour
         ShouldSpawnSuperBall = true;
         ShouldDecreasePiques = true;
 
-        float ratio = (float)Screen.width / (float)Screen.height;
+        float ratio = (float)Screen.width / Screen.height;
         // Narrower aspect ratios add rows: at or below 1.55 adds 2, and at or below 1.35 adds 2
         // more, for 20 in total.
         bool phablet = (ratio <= 1.55f);
@@ -449,8 +449,7 @@ public class GameController : MonoBehaviour
 
     void LoadHighscore()
     {
-        int highscore = PlayerPrefs.GetInt(HIGHSCORE_VAR, 0);
-        HighScore = highscore;
+        HighScore = PlayerPrefs.GetInt(HIGHSCORE_VAR, 0);
     }
 
     NewPointsHUD CreateMessage(Vector2 position)
@@ -533,7 +532,6 @@ public class GameController : MonoBehaviour
     public void SpawnObjects()
     {
         // Shrinks the current objects before respawning
-        GrowOrShrink lastObj = null;
         // Powerups and gems are kept; only the blocks shrink and are later replaced.
         foreach (GameObject obj in _objects)
         {
@@ -558,8 +556,7 @@ public class GameController : MonoBehaviour
                 continue;
             }
 
-            lastObj = growOrShrink;
-            lastObj.Shrink(delay: -1, currentSize: 0, duration: 0.35f);
+            growOrShrink.Shrink(delay: -1, currentSize: 0, duration: _fadeDuration);
         }
         // Creation waits the same 0.35 s as the shrink so old blocks finish animating before they
         // are destroyed and replaced.

@@ -25,8 +25,7 @@ public class Tutorial : MonoBehaviour {
 	public GameObject ThumbIndicator;
 
 	/// <summary>
-	/// Built once in Start with one Text per state; indexed by (int)TutorialState, so its length
-	/// must match TOTAL_STATES (9) or the loop in Start overruns it.
+	/// Built once in Start with one Text per state; indexed by (int)TutorialState.
 	/// </summary>
 	private Text[] _statesTexts;
 	private GameObject _ballObject;
@@ -133,8 +132,7 @@ public class Tutorial : MonoBehaviour {
 		_screenHeight = Camera.main.orthographicSize * 2;
 		_screenWidth = Camera.main.orthographicSize * Camera.main.aspect * 2;
 
-		// Must hold TOTAL_STATES entries; the loop below fills one per state.
-		_statesTexts = new Text[9];
+		_statesTexts = new Text[(int)TutorialState.TOTAL_STATES];
 		
 		var canvasObj = GameObject.Find ("CanvasHUD");
 		for (int i = 0; i < (int)TutorialState.TOTAL_STATES; i++) {
@@ -161,7 +159,7 @@ public class Tutorial : MonoBehaviour {
 		_rewardText.rectTransform.position = new Vector3 (0.0f, (_screenHeight * -0.2f), 90.0f);
 		_rewardText.color = new Color (_rewardText.color.r, _rewardText.color.g, _rewardText.color.b, 0);
 
-		_ballObject = GameObject.Find ("ball").gameObject;
+		_ballObject = GameObject.Find ("ball");
 		_leftThumb = GameObject.Find ("thumbLeft").GetComponent<Thumb> ();
 		_rightThumb = GameObject.Find ("thumbRight").GetComponent<Thumb> ();
 		_leftPad = GameObject.Find ("LeftPad").GetComponent<PadController> ();
@@ -479,11 +477,9 @@ public class Tutorial : MonoBehaviour {
 	#region FUNCTIONS
 	void GoToPreviousState() {
 
-		TutorialState prevState = TutorialState.MovementPressing;
-		
 		// Nothing checks the lower bound; from MovementPressing this would give -1 and index out
 		// of range.
-		prevState = State - 1;
+		var prevState = State - 1;
 		//hide current text
 		AnimateText(_screenHeight * 0.8f, (int)State, null, false);
 		//and show previous text
